@@ -1,0 +1,9 @@
+namespace Mirorio
+{
+	public class AIProbe : AIUnit
+	{
+		internal AIProbe( Packet packet ) : base( packet )
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Mirorio
+{
+	public class BlackHole : SteadyUnit
+	{
+		internal BlackHole( Packet packet ) : base( packet )
+		{
+		}
+	}
+}
