@@ -60,4 +60,26 @@ namespace Mirorio
 		SupportFood,
 		SupportInterview
 	}
+
+	/// <summary>
+	/// An achievement an account has earned: its kind, its group and the level reached.
+	/// </summary>
+	public class Achievement
+	{
+		public readonly AchievementKind Kind;
+		public readonly AchivementGroup Group;
+		public readonly byte Level;
+
+		internal Achievement( byte kind, byte group, byte level )
+		{
+			Kind = (AchievementKind)kind;
+			Group = (AchivementGroup)group;
+			Level = level;
+		}
+
+		public override string ToString()
+		{
+			return Kind.ToString();
+		}
+	}
 }

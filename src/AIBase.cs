@@ -1,0 +1,9 @@
+namespace Mirorio
+{
+	public class AIBase : AIUnit
+	{
+		internal AIBase( Packet packet ) : base( packet )
+		{
+		}
+	}
+}

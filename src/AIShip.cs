@@ -1,0 +1,9 @@
+namespace Mirorio
+{
+	public class AIShip : AIUnit
+	{
+		internal AIShip( Packet packet ) : base( packet )
+		{
+		}
+	}
+}

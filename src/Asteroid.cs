@@ -1,0 +1,9 @@
+namespace Mirorio
+{
+	public class Asteroid : SteadyUnit
+	{
+		internal Asteroid( Packet packet ) : base( packet )
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Mirorio
+{
+	public class Moon : SteadyUnit
+	{
+		internal Moon( Packet packet ) : base( packet )
+		{
+		}
+	}
+}

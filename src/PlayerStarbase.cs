@@ -1,0 +1,9 @@
+namespace Mirorio
+{
+	public class PlayerStarbase : PlayerShip
+	{
+		internal PlayerStarbase( Packet packet, Connector connector ) : base( packet, connector )
+		{
+		}
+	}
+}
