@@ -795,7 +795,7 @@ namespace MirorioServer
                     if (made.Kind == 1)
                         Sized(made, 10f * size, 1000f * size, 1f, 0f, 5f * size, 10f * size, 0f, 0f, 0f, 0f, 0f);
                     else
-                        Sized(made, 100f * size, 50000f * size, 10f * size, 10f * size, 0f, 20f * size, 20f * size, 10f * size, 0f, 10f * size, 10f * size);
+                        Sized(made, 100f * size, 50000f * size, 10f * size, 0f, 0f, 20f * size, 20f * size, 10f * size, 0f, 10f * size, 10f * size);
 
                     made.Energy = 1f;
                     ToOwner(own, OwnPacket(made));
@@ -833,8 +833,8 @@ namespace MirorioServer
         /// <summary>
         /// Pushes a message of any kind: "KIND ACCOUNT UNIT VALUE...", where KIND is a number (0x.. for hex), ACCOUNT and
         /// UNIT name the account and its unit the message is about ("-" for none) and give the header's group, universe and
-        /// slot, and each VALUE is typed: a:NAME an account's id, u:ACCOUNT/UNIT a unit's slot, i:N an int, b:N a byte, and
-        /// s:TEXT the rest of the line. Kinds 0x06 to 0x0A destroy the unit; for 0x07 the u: value names the destroyer.
+        /// slot, and each VALUE is typed: a:NAME an account's id, u:ACCOUNT/UNIT a unit's slot, i:N an int, b:N a byte,
+        /// s:WORD a string, and t:TEXT the rest of the line as a string. Kinds 0x06 to 0x0A destroy the unit; for 0x07 the u: value names the destroyer.
         /// Messages about the own units, opt-in and mails go to the account alone, all others to everyone.
         /// </summary>
         public void Command(string line)
@@ -852,7 +852,7 @@ namespace MirorioServer
 
                 while (rest != "")
                 {
-                    string value = rest.StartsWith("s:") ? rest : rest.Split(' ')[0];
+                    string value = rest.StartsWith("t:") ? rest : rest.Split(' ')[0];
 
                     rest = rest.Substring(Math.Min(rest.Length, value.Length + 1));
 
@@ -869,7 +869,8 @@ namespace MirorioServer
                             break;
                         case 'i': values.Add(int.Parse(text)); break;
                         case 'b': values.Add(byte.Parse(text)); break;
-                        case 's': values.Add(text); break;
+                        case 's':
+                        case 't': values.Add(text); break;
                     }
                 }
 
