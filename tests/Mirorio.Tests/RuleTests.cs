@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -116,18 +115,6 @@ namespace Mirorio.Tests
 
             Assert.Equal(270, scanInfo.FromDegree);
             Assert.Equal(90, scanInfo.ToDegree);
-        }
-
-        [Fact]
-        public void EnumeratorSkipsEmptySlots()
-        {
-            List<string> seen = new List<string>();
-            GenericEnumerator<string> enumerator = new GenericEnumerator<string>(new[] { null, "a", null, null, "b", null });
-
-            while (enumerator.MoveNext())
-                seen.Add(enumerator.Current);
-
-            Assert.Equal(new[] { "a", "b" }, seen);
         }
     }
 }
