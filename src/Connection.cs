@@ -53,8 +53,10 @@ namespace Mirorio
 
             if (!string.IsNullOrEmpty(server))
             {
-                host = server.Substring(0, server.LastIndexOf(':'));
-                port = int.Parse(server.Substring(server.LastIndexOf(':') + 1));
+                int colon = server.LastIndexOf(':');
+
+                host = server.Substring(0, colon);
+                port = int.Parse(server.Substring(colon + 1));
             }
 
             client = new TcpClient(host, port);

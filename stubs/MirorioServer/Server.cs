@@ -474,6 +474,22 @@ namespace MirorioServer
             return AccountPacket(account);
         }
 
+        /// <summary>
+        /// The account of that name; an operator's unknown name fails the command.
+        /// </summary>
+        AccountData Named(string name)
+        {
+            return accounts.First(a => a != null && a.Name == name);
+        }
+
+        /// <summary>
+        /// The account's unit of that name; an operator's unknown name fails the command.
+        /// </summary>
+        static OwnUnit Named(AccountData account, string name)
+        {
+            return account.Units.First(u => u != null && u.Name == name);
+        }
+
         void Later(Action action)
         {
             later.Add(action);
@@ -844,8 +860,8 @@ namespace MirorioServer
 
             lock (world)
             {
-                AccountData account = words.Length > 1 && words[1] != "-" ? accounts.First(a => a != null && a.Name == words[1]) : null;
-                OwnUnit unit = words.Length > 2 && words[2] != "-" ? account.Units.First(u => u != null && u.Name == words[2]) : null;
+                AccountData account = words.Length > 1 && words[1] != "-" ? Named(words[1]) : null;
+                OwnUnit unit = words.Length > 2 && words[2] != "-" ? Named(account, words[2]) : null;
                 OwnUnit causer = null;
                 List<object> values = new List<object>();
                 string rest = words.Length > 3 ? words[3] : "";
@@ -860,11 +876,11 @@ namespace MirorioServer
 
                     switch (value[0])
                     {
-                        case 'a': values.Add(accounts.First(a => a != null && a.Name == text).Id); break;
+                        case 'a': values.Add(Named(text).Id); break;
                         case 'u':
                             string[] names = text.Split('/');
 
-                            causer = accounts.First(a => a != null && a.Name == names[0]).Units.First(u => u != null && u.Name == names[1]);
+                            causer = Named(Named(names[0]), names[1]);
                             values.Add(causer.Slot);
                             break;
                         case 'i': values.Add(int.Parse(text)); break;
