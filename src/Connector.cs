@@ -97,6 +97,9 @@ namespace Mirorio
                 // packets write to Configuration.load and call NextTick as soon as the handler is
                 // attached.
                 Configuration = new Configuration(this);
+                // The holder exists before the connection, so that universe group packets pushed
+                // right after the handshake find it.
+                universeHolder = new UniverseHolder(this);
 
                 connection = new Connection("galaxy.example", 22);
                 // The handler is attached before the first packet is sent, so that the reply
@@ -132,17 +135,18 @@ namespace Mirorio
             catch (GameException exception)
             {
                 // A GameException is passed on unchanged, so a specific failure state from the
-                // handshake is kept. Any other exception becomes ConnectFailed below.
+                // handshake is kept. Any other exception becomes ConnectFailed below. The opened
+                // connection is closed in both cases.
+                if (connection != null)
+                    connection.Close();
                 throw exception;
             }
             catch (Exception)
             {
+                if (connection != null)
+                    connection.Close();
                 throw new GameException(GameExceptionState.ConnectFailed);
             }
-
-            // The holder is only created after a successful handshake. A packet for a universe
-            // group that arrives before this point would find universeHolder null.
-            universeHolder = new UniverseHolder(this);
         }
 
         /// <summary>

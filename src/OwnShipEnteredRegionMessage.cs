@@ -17,9 +17,9 @@ namespace Mirorio
             // dereferences Controllable on the next line.
             Controllable = connector.controllables[packet.Ship];
 
-            // This takes the unit's current Location reference, so it shows whatever that object
-            // holds when ToString runs.
-            Location = Controllable.Location;
+            // The region is copied, so the text names the region entered at message time even
+            // after the unit's own Location has been updated.
+            Location = new Location(Controllable.Location);
         }
 
         public override string ToString()

@@ -587,7 +587,11 @@ namespace MirorioServer
                     else if (request.PathC == 1)
                         client.PendingLocations.Add(request.Datas);
                     else
+                    {
                         universe.Locations = client.PendingLocations;
+                        foreach (UnitData own in universe.Units.Where(u => u.Own != null))
+                            Region(own.Own);
+                    }
                     break;
             }
 
@@ -737,16 +741,23 @@ namespace MirorioServer
                 for (byte kind = 0; kind < 7; kind++)
                     ToOwner(own, Make(5, 0, 0, 0, unit.Slot, kind, unit.Pumps[kind]));
 
-                List<object> location = universe.Locations.FirstOrDefault(l => unit.Unit.X >= (float)l[2] && unit.Unit.Y >= (float)l[3] && unit.Unit.X <= (float)l[4] && unit.Unit.Y <= (float)l[5]);
-
-                if (location != null)
-                    ToOwner(own, Make(5, 2, 0, 0, unit.Slot, location[1], location[6], location[7], location[8], location[10]));
-
+                Region(unit);
                 ToGroup(group, Message(0x04, group.Id, 0, unit.Slot, own.Id));
                 ToOwner(own, Message(0x11, group.Id, universe.Id, unit.Slot));
             });
 
             return OwnPacket(unit);
+        }
+
+        /// <summary>
+        /// Tells the owner the region that the unit stands in, if it stands in one.
+        /// </summary>
+        void Region(OwnUnit unit)
+        {
+            List<object> location = unit.Universe.Locations.FirstOrDefault(l => unit.Unit.X >= (float)l[2] && unit.Unit.Y >= (float)l[3] && unit.Unit.X <= (float)l[4] && unit.Unit.Y <= (float)l[5]);
+
+            if (location != null)
+                ToOwner(unit.Owner, Make(5, 2, 0, 0, unit.Slot, location[1], location[6], location[7], location[8], location[10]));
         }
 
         void Remove(OwnUnit unit)

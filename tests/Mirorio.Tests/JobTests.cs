@@ -140,6 +140,14 @@ namespace Mirorio.Tests
                 Assert.EndsWith("- You have 4 unread mails.", messages[13].ToString());
                 Assert.EndsWith("- Mission target Flag in universegroup Open is unavailable.", messages[15].ToString());
 
+                List<AdministrativeLocation> locations = Lobby(alice).Locations;
+
+                locations[0].Name = "Center";
+                Lobby(alice).Locations = locations;
+                StandIn.Settle(alice);
+                Assert.Equal("Center", ship.Location.Name);
+                Assert.EndsWith("- Your ship Explorer has entered region Lobby center.", messages[9].ToString());
+
                 Connector.Locale = Locale.DE;
                 Assert.EndsWith("- Systemnachricht: Restart in five minutes", messages[0].ToString());
                 Assert.EndsWith("- alice hat mit Einheit Explorer 3 Einheiten in Folge in der Universengruppe Open zerstört.", messages[11].ToString());
