@@ -119,11 +119,11 @@ namespace Mirorio
                 packet.Datas.Add((UInt16)11);
 
                 // The platform byte tells Mono apart from the Microsoft runtime by probing for the
-                // type Mono.Runtime: 33 when it is found, 32 when it is not.
+                // type Mono.Runtime: Platform.Mono when it is found, Platform.DotNet when it is not.
                 if (Type.GetType("Mono.Runtime") == null)
-                    packet.Datas.Add((byte)32);
+                    packet.Datas.Add((byte)Platform.DotNet);
                 else
-                    packet.Datas.Add((byte)33);
+                    packet.Datas.Add((byte)Platform.Mono);
 
                 packet.Datas.Add(GenHash.Get());
 
@@ -349,7 +349,7 @@ namespace Mirorio
                 case 0x04: // Course tracking
                     // Only slots 0 to 5 exist in CourseTracking. A larger Ship value is ignored
                     // rather than causing an out-of-range write.
-                    if (packet.Ship < 6)
+                    if (packet.Ship < CourseTracking.Length)
                         CourseTracking[packet.Ship] = true;
                     break;
             }
@@ -370,7 +370,7 @@ namespace Mirorio
                     if (accounts[packet.UniverseGroup] == null)
                         accounts[packet.UniverseGroup] = new Account(this, packet.UniverseGroup, (string)packet.Datas[0], (Locale)(byte)packet.Datas[1], new TimeSpan((long)packet.Datas[2]), (bool)packet.Datas[3], (bool)packet.Datas[4], (bool)packet.Datas[5], (bool)packet.Datas[6], (bool)packet.Datas[7], (bool)packet.Datas[8], (long)packet.Datas[9], (long)packet.Datas[10], (Team)(byte)packet.Datas[11], (Platform)(byte)packet.Datas[12]);
                     else
-                        accounts[packet.UniverseGroup].Update((Locale)(int)(byte)packet.Datas[1], new TimeSpan((long)packet.Datas[2]), (bool)packet.Datas[3], (bool)packet.Datas[4], (bool)packet.Datas[5], (bool)packet.Datas[6], (bool)packet.Datas[7], (bool)packet.Datas[8], (long)packet.Datas[9], (long)packet.Datas[10], (Team)(int)(byte)packet.Datas[11]);
+                        accounts[packet.UniverseGroup].Update((Locale)(byte)packet.Datas[1], new TimeSpan((long)packet.Datas[2]), (bool)packet.Datas[3], (bool)packet.Datas[4], (bool)packet.Datas[5], (bool)packet.Datas[6], (bool)packet.Datas[7], (bool)packet.Datas[8], (long)packet.Datas[9], (long)packet.Datas[10], (Team)(byte)packet.Datas[11]);
                     break;
                 case 0x01: // Zero account
                     if (accounts[packet.UniverseGroup] != null)
@@ -599,7 +599,7 @@ namespace Mirorio
                     }
                     else
                         if (packet.Datas.Count == 2)
-                            controllable.Update((EnergySystemKind)((int)(byte)packet.Datas[0]), (float)packet.Datas[1]);
+                            controllable.Update((EnergySystemKind)(byte)packet.Datas[0], (float)packet.Datas[1]);
                         else
                             if (packet.Datas.Count == 8)
                                 controllable.Update((float)packet.Datas[0], (float)packet.Datas[1], (float)packet.Datas[2], (float)packet.Datas[3], (float)packet.Datas[4], (float)packet.Datas[5], (float)packet.Datas[6], (float)packet.Datas[7]);
@@ -723,9 +723,7 @@ namespace Mirorio
 
             account = null;
 
-            // The loop bounds 512 and 256 must match the array sizes of accounts and
-            // controllables.
-            for (int position = 0; position < 512; position++)
+            for (int position = 0; position < accounts.Length; position++)
                 if (accounts[position] != null)
                 {
                     accounts[position].Deactivate();
@@ -736,7 +734,7 @@ namespace Mirorio
             // match UniverseHolder's own size.
             universeHolder.UniverseGroupMap = new UniverseGroup[32];
 
-            for (int position = 0; position < 256; position++)
+            for (int position = 0; position < controllables.Length; position++)
                 if (controllables[position] != null)
                 {
                     controllables[position].Deactivate();
