@@ -1088,7 +1088,7 @@ namespace Mirorio {
 
 			// The count byte holds the number of items minus one, so 0 means one item and 255
 			// means 256 items; a packet with the 0x10 bit set always carries at least one item.
-			int? count = reader.ReadByte();
+			int count = reader.ReadByte();
 
 			for ( int i = 0; i < count + 1; i++ ) {
 				// Each item starts with a type byte that must match the tags written by Encode. An
@@ -1306,8 +1306,8 @@ namespace Mirorio {
 							// values.
 							if ( ( ( UInt16[] )data ).Length > 255 ) throw new System.ApplicationException( "Too long short[]." );
 							w.Write( ( byte )( ( UInt16[] )data ).Length );
-							foreach( UInt16 short1 in ( UInt16[] )data ) {
-								w.Write( short1 );
+							foreach( UInt16 value in ( UInt16[] )data ) {
+								w.Write( value );
 							}
 						} else throw new System.ApplicationException( "Can't handle Datatype: " + data.GetType().ToString() );
 					}
