@@ -6,7 +6,7 @@ using Xunit;
 namespace Mirorio.Tests
 {
     /// <summary>
-    /// The rules that the jobs rest on and that need no server.
+    /// The rules that the library rests on and that need no server.
     /// </summary>
     public class RuleTests
     {

@@ -7,9 +7,9 @@ using Xunit;
 namespace Mirorio.Tests
 {
     /// <summary>
-    /// One test for each job of the library, through its public calls against the stand-in server.
+    /// One test for each use of the library, through its public calls against the stand-in server.
     /// </summary>
-    public class JobTests
+    public class ConnectorTests
     {
         static void Refused(string reason, Action action)
         {
